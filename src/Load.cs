@@ -117,6 +117,7 @@ public class Load : MonoBehaviour
             // An out-of-range slot, or a currentDialogueIndex past the saved dialogue list, ends
             // loading here before any state is changed.
             dialogueHandler.dialogue = save.files[whichFile].dialogueList[save.files[whichFile].currentDialogueIndex];
+            dialogueHandler.currentDialogueIndex = save.files[whichFile].currentDialogueIndex;
         }
         catch (System.ArgumentOutOfRangeException)
         {

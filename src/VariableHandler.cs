@@ -11,6 +11,9 @@ public class VariableHandler : MonoBehaviour
 
     public void StartNewGame()
     {
+        itemVabiables = new List<bool>();
+        conditionVabiables = new List<bool>();
+        documentVabiables = new List<bool>();
         for (int i =0; i<100;i++)
         {
             itemVabiables.Add(false);

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace SoldeRel.QuantumDialogue.Demo
 {
-    public class QD_ChoiceButton : MonoBehaviour
+    public class myQD_ChoiceButton : MonoBehaviour
     {
         public int number;
         public DialogueController myController;

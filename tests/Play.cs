@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Starts the scene the host builds, in a save folder of its own, and drives it with the host's commands.
+/// </summary>
+public static class Play
+{
+    public static Scene Scene;
+
+    public static Scene Start(string saveFolder = null)
+    {
+        Application.persistentDataPath = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Scene = Scene.Build();
+        Engine.Frame();
+        return Scene;
+    }
+
+    public static string SaveFile => Path.Combine(Application.persistentDataPath, "Greenhouse.es3");
+
+    public static void Do(params string[] commands)
+    {
+        foreach (string command in commands) { Assert.Null(Program.Run(command)); }
+    }
+
+    public static string Screen => Engine.Render();
+
+    /// <summary>
+    /// New game through the notice, reminder and title screens to chapter 1's first message.
+    /// </summary>
+    public static void NewGame()
+    {
+        Do("click New Game", "wait 3", "click OK", "wait 3.5", "click OK", "wait 7");
+    }
+
+    /// <summary>
+    /// Finishes the typing if it runs, then presses E to read on, as often as asked.
+    /// </summary>
+    public static void ReadOn(int times = 1)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            if (Scene.dialogue.TextOn.writing) { Do("press E", "wait 0.5"); }
+            Do("press E");
+        }
+    }
+
+    /// <summary>
+    /// Reads on until the current node is the one asked for.
+    /// </summary>
+    public static void ReadTo(int id)
+    {
+        for (int i = 0; i < 60 && Scene.handler.currentMessageInfo.ID != id; i++) { ReadOn(); }
+        Assert.Equal(id, Scene.handler.currentMessageInfo.ID);
+    }
+
+    public static string[] Choices => Scene.dialogue.activeChoices.Select(c => c.text).ToArray();
+}
