@@ -26,7 +26,7 @@ public static class Play
         foreach (string command in commands) { Assert.Null(Program.Run(command)); }
     }
 
-    public static string Screen => Engine.Render();
+    public static string Shown => Engine.Render();
 
     /// <summary>
     /// New game through the notice, reminder and title screens to chapter 1's first message.
@@ -49,12 +49,31 @@ public static class Play
     }
 
     /// <summary>
-    /// Reads on until the current node is the one asked for.
+    /// Reads on until the current node is the one asked for, waiting out escape attempts.
     /// </summary>
     public static void ReadTo(int id)
     {
-        for (int i = 0; i < 60 && Scene.handler.currentMessageInfo.ID != id; i++) { ReadOn(); }
+        for (int i = 0; i < 100 && Scene.handler.currentMessageInfo.ID != id; i++)
+        {
+            if (Scene.dialogue.inEscapeAttempt) { Do("wait 1"); }
+            else { ReadOn(); }
+        }
         Assert.Equal(id, Scene.handler.currentMessageInfo.ID);
+    }
+
+    /// <summary>
+    /// Plays chapter 1 to its Chapter1B node, failing each escape attempt.
+    /// </summary>
+    public static void ToChapter1B()
+    {
+        NewGame();
+        ReadTo(26);
+        Do("press Alpha2");
+        ReadTo(37);
+        Do("click Back");
+        ReadTo(48);
+        Do("press Alpha1");
+        ReadTo(175);
     }
 
     public static string[] Choices => Scene.dialogue.activeChoices.Select(c => c.text).ToArray();

@@ -1,0 +1,64 @@
+using SoldeRel.QuantumDialogue;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The dialogue package's rules, on the story asset as the host reads it (connections come back
+/// through QD_KnobDictionary.OnAfterDeserialize).
+/// </summary>
+public class DialogueTests
+{
+    static QD_DialogueHandler Handler()
+    {
+        Engine.Reset();
+        QD_DialogueHandler handler = new GameObject("Handler").AddComponent<QD_DialogueHandler>();
+        handler.dialogueList.Add(Resources.Load<QD_Dialogue>("Dialogue/Chapter1"));
+        handler.StartNewGame();
+        return handler;
+    }
+
+    [Fact]
+    public void NextFollowsMessagesAndEachOptionOfAChoiceAndPreviousGoesBackAlongThePath()
+    {
+        QD_DialogueHandler handler = Handler();
+        Assert.Equal(0, handler.currentMessageInfo.ID);
+        Assert.Empty(handler.PrevIDs);
+        handler.SetConversation("Chapter1", true);
+        Assert.Equal(new QD_MessageInfo(1, 2, QD_NodeType.Message), handler.currentMessageInfo);
+        handler.NextMessage(-1);
+        Assert.Equal(2, handler.currentMessageInfo.ID);
+        Assert.StartsWith("img005", handler.GetMessage().MessageText);
+
+        handler.currentMessageInfo = new QD_MessageInfo(26, handler.GetNextID(26), QD_NodeType.Choice);
+        Assert.Equal(4, handler.GetChoice().Choices.Count);
+        handler.NextMessage(1);
+        Assert.Equal(new QD_MessageInfo(30, 31, QD_NodeType.Message), handler.currentMessageInfo);
+        handler.PreviousMessage();
+        Assert.Equal(QD_NodeType.Choice, handler.currentMessageInfo.Type);
+        handler.NextMessage(3);
+        Assert.Equal(12, handler.currentMessageInfo.ID);
+
+        handler.PreviousMessage();
+        handler.PreviousMessage();
+        Assert.Equal(new QD_MessageInfo(1, 2, QD_NodeType.Message), handler.currentMessageInfo);
+        Assert.Empty(handler.PrevIDs);
+    }
+
+    [Fact]
+    public void PastTheLastNodeTheIdIsNegativeAndConversationsKeepOrMoveTheMessage()
+    {
+        QD_DialogueHandler handler = Handler();
+        Assert.Equal(-1, handler.GetNextID(176));
+        handler.currentMessageInfo = new QD_MessageInfo(176, -1, QD_NodeType.Message);
+        handler.NextMessage(-1);
+        Assert.True(handler.currentMessageInfo.ID < 0);
+
+        handler.currentMessageInfo = new QD_MessageInfo(33, handler.GetNextID(33), QD_NodeType.Message);
+        handler.SetConversation("Tunnel", false);
+        Assert.Equal(33, handler.currentMessageInfo.ID);
+        Assert.Equal("Tunnel", handler.currentConversation.Name);
+        Assert.Equal(1, handler.currentConversationIndex);
+        handler.SetConversation("Tunnel", true);
+        Assert.Equal(159, handler.currentMessageInfo.ID);
+    }
+}
