@@ -2492,6 +2492,10 @@ public class UI_Controller : MonoBehaviour
 				EscapeAttObjects[1].SetActive(false);
 				yield break;
 			}
+			else if (!dialogueController.inEscapeAttempt)
+			{
+				yield break;
+			}
 			else
 			{
 				yield return new WaitForFixedUpdate();

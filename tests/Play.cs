@@ -76,5 +76,31 @@ public static class Play
         ReadTo(175);
     }
 
+    /// <summary>
+    /// Plays chapter 1 to the maze, failing the first escape attempt.
+    /// </summary>
+    public static void ToMaze()
+    {
+        NewGame();
+        ReadTo(26);
+        Do("press Alpha2");
+        ReadTo(37);
+        Do("click Back");
+        ReadTo(48);
+        Do("press Alpha1");
+        ReadTo(166);
+    }
+
+    /// <summary>
+    /// Holds the arrow keys that move the maze arrow to a point, first across, then up or down.
+    /// </summary>
+    public static void WalkTo(Vector3 point)
+    {
+        Vector3 arrow = Scene.ui.minigameArrowPlayer2.transform.position;
+        float x = point.x - arrow.x, y = point.y - arrow.y;
+        if (System.Math.Abs(x) > 1) { Do("hold " + (x < 0 ? "LeftArrow " : "RightArrow ") + (System.Math.Abs(x) / 40f).ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+        if (System.Math.Abs(y) > 1) { Do("hold " + (y < 0 ? "DownArrow " : "UpArrow ") + (System.Math.Abs(y) / 40f).ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+    }
+
     public static string[] Choices => Scene.dialogue.activeChoices.Select(c => c.text).ToArray();
 }
