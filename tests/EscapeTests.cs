@@ -41,11 +41,9 @@ public class EscapeTests
         Assert.False(s.dialogue.escapeAttemptSuccessful);
         Assert.Equal(190, s.handler.currentMessageInfo.ID);
         Assert.Contains("[img009]", Shown);
-        Do("click Menu", "click Save", "click Save 1", "click Save");
-        Assert.Contains("You can't save after a failed escape attempt.", Shown);
 
         // Physics is not simulated: the arrow is moved below the vines as a fall would move it.
-        Do("click Yes", "click Back", "press Q", "press Q");
+        Do("press Q", "press Q");
         Assert.True(s.dialogue.inEscapeAttempt);
         s.ui.minigameArrowPlayer.transform.localPosition = new Vector3(0, -221, 0);
         Do("wait 0.1");

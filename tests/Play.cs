@@ -62,18 +62,17 @@ public static class Play
     }
 
     /// <summary>
-    /// Plays chapter 1 to its Chapter1B node, failing each escape attempt.
+    /// Plays chapter 1 to its Chapter1B node, failing the first two escape attempts and winning the
+    /// third (the rings by moving the arrow below the vines, as the physics would).
     /// </summary>
     public static void ToChapter1B()
     {
-        NewGame();
-        ReadTo(26);
-        Do("press Alpha2");
-        ReadTo(37);
-        Do("click Back");
-        ReadTo(48);
-        Do("press Alpha1");
+        ToMaze();
+        ReadTo(172);
+        if (Scene.ui.EscapeAttBase2.activeSelf) { WalkTo(Scene.ui.MazeVineExitAndHazards[0].transform.position); }
+        else { Scene.ui.minigameArrowPlayer.transform.localPosition = new Vector3(0, -221, 0); }
         ReadTo(175);
+        Assert.True(Scene.dialogue.escapeAttemptSuccessful);
     }
 
     /// <summary>
