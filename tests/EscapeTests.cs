@@ -13,11 +13,7 @@ public class EscapeTests
     {
         Scene s = Start();
         NewGame();
-        ReadTo(26);
-        Do("press Alpha2");
-        ReadTo(37);
-        Do("click Back");
-        ReadTo(160);
+        ReadPastTheNoteTo(160);
         Assert.Contains("[escape-warning]", Shown);
         ReadOn();
         string shown = Shown;

@@ -68,11 +68,7 @@ public class MenuTests
         Assert.Equal(6, System.Text.RegularExpressions.Regex.Matches(Shown, "\\[lock\\]\n\\?\\?\\?").Count);
         Do("click Back");
         NewGame();
-        ReadTo(26);
-        Do("press Alpha2");
-        ReadTo(37);
-        Do("click Back");
-        ReadTo(159);
+        ReadPastTheNoteTo(159);
         Do("click Menu", "click Save", "click Save 1", "click Save");
 
         s = Start(Application.persistentDataPath);

@@ -76,16 +76,25 @@ public static class Play
     }
 
     /// <summary>
+    /// From chapter 1's first message, reads to the choice, takes the knife's option, closes the
+    /// note the story opens and reads on to the node asked for.
+    /// </summary>
+    public static void ReadPastTheNoteTo(int id)
+    {
+        ReadTo(26);
+        Do("press Alpha2");
+        ReadTo(37);
+        Do("click Back");
+        ReadTo(id);
+    }
+
+    /// <summary>
     /// Plays chapter 1 to the maze, failing the first escape attempt.
     /// </summary>
     public static void ToMaze()
     {
         NewGame();
-        ReadTo(26);
-        Do("press Alpha2");
-        ReadTo(37);
-        Do("click Back");
-        ReadTo(48);
+        ReadPastTheNoteTo(48);
         Do("press Alpha1");
         ReadTo(166);
     }

@@ -40,11 +40,7 @@ public class SaveTests
         Do("click Menu", "click Save", "click Save");
         Assert.Contains("No file selected.", Shown);
         Do("click Yes", "click Back");
-        ReadTo(26);
-        Do("press Alpha2");
-        ReadTo(37);
-        Do("click Back");
-        ReadTo(161);
+        ReadPastTheNoteTo(161);
         Do("click Menu", "click Save");
         Assert.Contains("You can't save while in an escape attempt.", Shown);
         Assert.False(s.ui.saveMenuBase.activeSelf);
