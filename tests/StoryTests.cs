@@ -77,7 +77,7 @@ public class StoryTests
         Do("press E", "wait 0.5");
         Assert.False(s.dialogue.TextOn.writing);
         Assert.Equal(1, s.handler.currentMessageInfo.ID);
-        Assert.Contains("\nIt is raining again. The glass roof of the greenhouse hums above you.\n", Shown);
+        Assert.Contains("\nIt is raining again. The glass roof of the conservatory hums above you.\n", Shown);
         bool blinked = false;
         for (int i = 0; i < 5; i++) { Do("wait 0.4"); blinked |= Shown.Contains("[blinker]"); }
         Assert.True(blinked);
