@@ -32,7 +32,7 @@ public class DialogueTests
         handler.currentMessageInfo = new QD_MessageInfo(26, handler.GetNextID(26), QD_NodeType.Choice);
         Assert.Equal(4, handler.GetChoice().Choices.Count);
         handler.NextMessage(1);
-        Assert.Equal(new QD_MessageInfo(30, 31, QD_NodeType.Message), handler.currentMessageInfo);
+        Assert.Equal(new QD_MessageInfo(34, 35, QD_NodeType.Message), handler.currentMessageInfo);
         handler.PreviousMessage();
         Assert.Equal(QD_NodeType.Choice, handler.currentMessageInfo.Type);
         handler.NextMessage(3);

@@ -105,16 +105,16 @@ public class StoryTests
         Scene s = Start();
         NewGame();
         ReadTo(26);
-        Assert.Equal(new[] { "Search the shelves", "Cut the vines with the knife", "Wait for your head to clear", "Hold your breath" }, Choices);
-        Assert.Contains("[choice]\nSearch the shelves\n[choice] @ (180, 22)\nCut the vines with the knife\n[choice-greyed] @ (-180, -22)\nWait for your head to clear\n[choice-greyed] @ (180, -22)\nHold your breath", Shown);
+        Assert.Equal(new[] { "Search the shelves", "Cut the vines with the knife", "Wait for your head to clear", "Look for another page" }, Choices);
+        Assert.Contains("[choice]\nSearch the shelves\n[choice] @ (180, 22)\nCut the vines with the knife\n[choice-greyed] @ (-180, -22)\nWait for your head to clear\n[choice-greyed] @ (180, -22)\nLook for another page", Shown);
         Do("click Search the shelves");
         Assert.Equal(12, s.handler.currentMessageInfo.ID);
         Assert.Empty(Choices);
         Do("press Q");
         Assert.Equal(4, Choices.Length);
         Do("press Alpha2");
-        Assert.Contains("[img038]\n[eff000]\n", Shown);
-        Assert.Equal(33, s.handler.currentMessageInfo.ID);
+        Assert.Contains("[img012]\n", Shown);
+        Assert.Equal(35, s.handler.currentMessageInfo.ID);
     }
 
     [Fact]
@@ -131,12 +131,16 @@ public class StoryTests
         Assert.False(s.variables.conditionVabiables[0]);
         ReadOn(3);
         Do("press Alpha2");
-        Assert.Equal(new[] { 10, 11, 26, 30, 31 }, s.handler.PrevIDs.Skip(s.handler.PrevIDs.Count - 5));
+        Assert.Equal(new[] { 10, 11, 26, 34 }, s.handler.PrevIDs.Skip(s.handler.PrevIDs.Count - 4));
+        Assert.True(s.variables.itemVabiables[1]);
         ReadTo(37);
-        Assert.True(s.variables.itemVabiables[1] && s.variables.documentVabiables[1]);
+        Assert.True(s.variables.documentVabiables[1]);
         Assert.Contains("Today's pass: 1169.", Shown);
         Do("click Back");
         ReadOn();
+        Assert.Equal(new[] { 37, 30, 31, 43, 44 }, s.handler.PrevIDs.Skip(s.handler.PrevIDs.Count - 5));
+        Assert.Equal(45, s.handler.currentMessageInfo.ID);
+        ReadOn(2);
         Assert.Contains(s.handler.currentMessageInfo.ID, new[] { 40, 41 });
         ReadOn();
         Assert.Equal("Tunnel", s.handler.currentConversation.Name);
