@@ -17,10 +17,7 @@ public class Scene
     public QD_DialogueHandler handler;
     public VariableHandler variables;
     public Save save;
-    public Load load;
     public InputManager input;
-    public SettingsMenu settings;
-    public AudioManager audio;
     public AudioMixer mixer;
 
     /// <summary>
@@ -37,12 +34,12 @@ public class Scene
         QD_DialogueHandler handler = s.handler = manager.AddComponent<QD_DialogueHandler>();
         VariableHandler variables = s.variables = manager.AddComponent<VariableHandler>();
         Save save = s.save = manager.AddComponent<Save>();
-        Load load = s.load = manager.AddComponent<Load>();
+        Load load = manager.AddComponent<Load>();
         InputManager input = s.input = manager.AddComponent<InputManager>();
-        SettingsMenu settings = s.settings = manager.AddComponent<SettingsMenu>();
+        SettingsMenu settings = manager.AddComponent<SettingsMenu>();
         manager.AddComponent<LimitFPS>();
         new GameObject("FPS").AddComponent<Fps>();
-        AudioManager audio = s.audio = new GameObject("Audio").AddComponent<AudioManager>();
+        AudioManager audio = new GameObject("Audio").AddComponent<AudioManager>();
         audio.audioSource = new GameObject("Rain").AddComponent<AudioSource>();
         audio.audioSource2 = new GameObject("Sounds").AddComponent<AudioSource>();
         AudioMixer mixer = s.mixer = ScriptableObject.CreateInstance<AudioMixer>();
