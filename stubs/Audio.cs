@@ -18,7 +18,6 @@ namespace UnityEngine
         public bool isPlaying => m_playing && clip != null && enabled && gameObject != null && gameObject.activeInHierarchy;
 
         public void Play() => m_playing = true;
-        public void Stop() => m_playing = false;
 
         /// <summary>Render shows it once, as "♪ name (once)".</summary>
         public void PlayOneShot(AudioClip clip)

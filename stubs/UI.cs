@@ -78,7 +78,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => runtime.Add(call);
-        public void RemoveListener(UnityAction call) => runtime.Remove(call);
         public void AddPersistentListener(UnityAction call) => AddPersistent(call, null, false);
         /// <summary>The call gets the stored argument.</summary>
         public void AddPersistentListener<T>(UnityAction<T> call, T argument) => AddPersistent(call, argument, true);
@@ -88,7 +87,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => runtime.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => runtime.Remove(call);
         /// <summary>Dynamic: the call gets the invoked value.</summary>
         public void AddPersistentListener(UnityAction<T0> call) => AddPersistent(call, null, false);
         /// <summary>Static: the call gets the stored argument.</summary>
