@@ -94,19 +94,19 @@ public class InputManager : MonoBehaviour
         }
         else if (dialogueController.activeChoices.Count > 0)
         {
-            if (Input.GetKeyUp(KeyCode.Alpha1))
+            if (Input.GetKeyUp(KeyCode.Alpha1) && dialogueController.activeChoices[0].transform.parent.GetComponent<Button>() != null)
             {
                 dialogueController.Next(0);
             }
-            else if (Input.GetKeyUp(KeyCode.Alpha2) && dialogueController.activeChoices.Count > 1)
+            else if (Input.GetKeyUp(KeyCode.Alpha2) && dialogueController.activeChoices.Count > 1 && dialogueController.activeChoices[1].transform.parent.GetComponent<Button>() != null)
             {
                 dialogueController.Next(1);
             }
-            else if (Input.GetKeyUp(KeyCode.Alpha3) && dialogueController.activeChoices.Count > 2)
+            else if (Input.GetKeyUp(KeyCode.Alpha3) && dialogueController.activeChoices.Count > 2 && dialogueController.activeChoices[2].transform.parent.GetComponent<Button>() != null)
             {
                 dialogueController.Next(2);
             }
-            else if (Input.GetKeyUp(KeyCode.Alpha4) && dialogueController.activeChoices.Count > 3)
+            else if (Input.GetKeyUp(KeyCode.Alpha4) && dialogueController.activeChoices.Count > 3 && dialogueController.activeChoices[3].transform.parent.GetComponent<Button>() != null)
             {
                 dialogueController.Next(3);
             }

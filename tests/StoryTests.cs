@@ -112,6 +112,8 @@ public class StoryTests
         Assert.Empty(Choices);
         Do("press Q");
         Assert.Equal(4, Choices.Length);
+        Do("press Alpha3");
+        Assert.Equal(26, s.handler.currentMessageInfo.ID);
         Do("press Alpha2");
         Assert.Contains("[img012]\n", Shown);
         Assert.Equal(35, s.handler.currentMessageInfo.ID);
@@ -170,7 +172,7 @@ public class StoryTests
         Assert.Equal(new[] { "Chapter1B" }, s.dialogue.PreviousConversations);
         Assert.Empty(s.handler.PrevIDs);
         ReadTo(9);
-        Do("press Alpha1");
+        Do("press Alpha2");
         ReadTo(328);
         Do("wait 3");
         Assert.Contains("[blue]\nThe End\n", Shown);
