@@ -2418,6 +2418,10 @@ public class UI_Controller : MonoBehaviour
         }
         else
         {
+			if (!dialogueController.inEscapeAttempt)
+			{
+				yield break;
+			}
             for (int vineAtk = 1; vineAtk < MazeVineExitAndHazards.Count; vineAtk++)
 			{
 				// A hazard reacts within 20 units, but not while the player is still near the maze
@@ -2490,10 +2494,6 @@ public class UI_Controller : MonoBehaviour
 					androidJoystick.SetActive(false);
 				}
 				EscapeAttObjects[1].SetActive(false);
-				yield break;
-			}
-			else if (!dialogueController.inEscapeAttempt)
-			{
 				yield break;
 			}
 			else

@@ -125,6 +125,9 @@ public class EscapeTests
     {
         Scene s = Start();
         ToMaze();
+        WalkTo(s.ui.MazeVineExitAndHazards[1].transform.position);
+        Do("wait 1");
+        Assert.True(s.ui.MazeVineExitAndHazards[1].transform.GetChild(1).gameObject.activeSelf);
         Do("click Menu", "click Return to main menu", "click Yes");
         Assert.False(s.dialogue.inEscapeAttempt);
         Assert.False(s.ui.EscapeAttBase2.activeSelf);
