@@ -560,6 +560,7 @@ public class UI_Controller : MonoBehaviour
 
 
 				saveMenuBase.SetActive(false);
+				speechBase.SetActive(false);
 				msgBoxBase.SetActive(false);
 
 			}

@@ -77,6 +77,19 @@ public class SaveTests
     }
 
     [Fact]
+    public void AnEmptySlotLoadedInGameStartsANewGameThatIgnoresEOnItsOpeningScreens()
+    {
+        Scene s = Start();
+        NewGame();
+        ReadOn();
+        Do("click Menu", "click Save", "click Save 7", "click Load", "click Yes", "wait 3", "press E");
+        Assert.Contains("This game is meant for players aged 18 and over.", Shown);
+        Do("click OK", "wait 3.5", "click OK", "wait 7");
+        Assert.Equal(1, s.handler.currentMessageInfo.ID);
+        Assert.Contains("[img001]\nIt is", Shown);
+    }
+
+    [Fact]
     public void ALoadedSlotKeepsItsDialogueSoTheNextSaveRecordsIt()
     {
         Scene s = Start();
