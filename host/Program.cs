@@ -36,6 +36,7 @@ public static class Program
         {
             case "press":
             case "hold":
+                if (words.Length < (words[0] == "hold" ? 3 : 2) || words[0] == "hold" && Seconds(words[2]) < 0) { break; }
                 if (!Enum.TryParse(words[1], out KeyCode key)) { return "no key " + words[1]; }
                 Input.SetKey(key, true);
                 Frames(words[0] == "hold" ? Seconds(words[2]) : 1);
@@ -50,27 +51,30 @@ public static class Program
                 Frames(1);
                 return null;
             case "set":
+                if (words.Length < 3) { break; }
                 string name = words[1], value = words[2];
                 Slider slider = UnityEngine.Object.FindObjectsOfType<Slider>(true).FirstOrDefault(c => c.gameObject.name == name);
                 Toggle toggle = UnityEngine.Object.FindObjectsOfType<Toggle>(true).FirstOrDefault(c => c.gameObject.name == name);
                 TMP_Dropdown dropdown = UnityEngine.Object.FindObjectsOfType<TMP_Dropdown>(true).FirstOrDefault(c => c.gameObject.name == name);
-                if (slider != null) { slider.value = float.Parse(value, CultureInfo.InvariantCulture); }
-                else if (toggle != null) { toggle.isOn = bool.Parse(value); }
-                else if (dropdown != null) { dropdown.value = int.Parse(value); }
-                else { return "nothing named " + name; }
+                if (slider == null && toggle == null && dropdown == null) { return "nothing named " + name; }
+                if (slider != null && float.TryParse(value, CultureInfo.InvariantCulture, out float number)) { slider.value = number; }
+                else if (toggle != null && bool.TryParse(value, out bool flag)) { toggle.isOn = flag; }
+                else if (dropdown != null && int.TryParse(value, out int index)) { dropdown.value = index; }
+                else { break; }
                 Frames(1);
                 return null;
             case "wait":
+                if (words.Length < 2 || Seconds(words[1]) < 0) { break; }
                 Frames(Seconds(words[1]));
                 return null;
-            default:
-                return "commands: press KEY, hold KEY SECONDS, click TEXT, set NAME VALUE, wait SECONDS, quit";
         }
+        return "commands: press KEY, hold KEY SECONDS, click TEXT, set NAME VALUE, wait SECONDS, quit";
     }
 
     static int Seconds(string seconds)
     {
-        return (int)Math.Round(double.Parse(seconds, CultureInfo.InvariantCulture) * (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60));
+        if (!double.TryParse(seconds, CultureInfo.InvariantCulture, out double value)) { return -1; }
+        return (int)Math.Round(value * (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60));
     }
 
     static void Frames(int count)
