@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using SoldeRel.QuantumDialogue;
 using UnityEngine;
 using Xunit;
@@ -60,5 +61,31 @@ public class DialogueTests
         Assert.Equal(1, handler.currentConversationIndex);
         handler.SetConversation("Tunnel", true);
         Assert.Equal(159, handler.currentMessageInfo.ID);
+    }
+
+    /// <summary>
+    /// A gallery replay takes any option of a choice and the failure branch (output 1) of an escape
+    /// attempt; every such path from the nodes the folders start at must meet a Game Over first.
+    /// </summary>
+    [Theory]
+    [InlineData("Dialogue/Chapter1", new[] { 33, 159 })]
+    [InlineData("Dialogue/Chapter1B", new[] { 24, 120, 409, 326 })]
+    public void EveryPathOfAGalleryReplayReachesAGameOverBeforeTheEndOrAChapter(string asset, int[] starts)
+    {
+        QD_Dialogue dialogue = Resources.Load<QD_Dialogue>(asset);
+        Stack<int> next = new Stack<int>(starts);
+        HashSet<int> seen = new HashSet<int>();
+        while (next.Count > 0)
+        {
+            int id = next.Pop();
+            string text = dialogue.Messages.Find(m => m.ID == id)?.MessageText ?? "";
+            if (!seen.Add(id) || text == "Game Over") { continue; }
+            Assert.False(text == "End" || text.StartsWith("Chapter"), asset + " reaches " + text + " at " + id);
+            if (text.StartsWith("Conversation")) { next.Push(dialogue.Conversations.Find(c => c.Name == text.Substring(12)).FirstMessage); continue; }
+            Assert.True(dialogue.Connections.ContainsKey(id), asset + " stops at " + id);
+            List<int> outputs = dialogue.Connections.Get(id);
+            if (text.StartsWith("EscapeAttempt")) { next.Push(dialogue.Connections.Get(outputs[0])[1]); }
+            else { outputs.ForEach(next.Push); }
+        }
     }
 }

@@ -86,17 +86,19 @@ public class MenuTests
         Assert.False(s.dialogue.inEscapeAttempt);
         Assert.Equal(190, s.handler.currentMessageInfo.ID);
         ReadTo(48);
-        Do("press Alpha2");
-        ReadOn(2);
-        Assert.Equal(170, s.handler.currentMessageInfo.ID);
+        Do("press Alpha1");
+        ReadTo(192);
+        ReadOn();
+        Assert.Equal(192, s.handler.currentMessageInfo.ID);
         Assert.DoesNotContain("Game Over", Shown);
+        Assert.DoesNotContain("Chapter 1B", Shown);
         Assert.Equal(autosaved, ES3.Load<File>("file0", "Greenhouse.es3").currentMessageInfo.ID);
 
         Do("click Back");
         Assert.Contains("Gas Mask", Shown);
         Assert.DoesNotContain("[img", Shown);
-        Do("click Back");
-        Assert.Contains("New Game", Shown);
+        Do("click Back", "click Gallery");
+        Assert.Contains("[folder]\nGas Mask\n[folder]\nTunnel\n[lock]", Shown);
     }
 
     [Fact]
@@ -106,6 +108,7 @@ public class MenuTests
         Assert.Equal(60, Application.targetFrameRate);
         Do("wait 0.5");
         Assert.EndsWith("\nFPS: 60", Shown);
+        Assert.StartsWith("commands:", Program.Run("hold RightArrow"));
     }
 
     [Fact]
