@@ -36,10 +36,11 @@ public static class Program
         {
             case "press":
             case "hold":
-                if (words.Length < (words[0] == "hold" ? 3 : 2) || words[0] == "hold" && Seconds(words[2]) < 0) { break; }
+                int held = words[0] == "hold" ? Seconds(words, 2) : 1;
+                if (words.Length < 2 || held < 0) { break; }
                 if (!Enum.TryParse(words[1], out KeyCode key)) { return "no key " + words[1]; }
                 Input.SetKey(key, true);
-                Frames(words[0] == "hold" ? Seconds(words[2]) : 1);
+                Frames(held);
                 Input.SetKey(key, false);
                 Frames(1);
                 return null;
@@ -64,16 +65,20 @@ public static class Program
                 Frames(1);
                 return null;
             case "wait":
-                if (words.Length < 2 || Seconds(words[1]) < 0) { break; }
-                Frames(Seconds(words[1]));
+                int waited = Seconds(words, 1);
+                if (waited < 0) { break; }
+                Frames(waited);
                 return null;
         }
         return "commands: press KEY, hold KEY SECONDS, click TEXT, set NAME VALUE, wait SECONDS, quit";
     }
 
-    static int Seconds(string seconds)
+    /// <summary>
+    /// The frames in the seconds that words[index] gives; -1 where it is missing or no number.
+    /// </summary>
+    static int Seconds(string[] words, int index)
     {
-        if (!double.TryParse(seconds, CultureInfo.InvariantCulture, out double value)) { return -1; }
+        if (words.Length <= index || !double.TryParse(words[index], CultureInfo.InvariantCulture, out double value)) { return -1; }
         return (int)Math.Round(value * (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60));
     }
 
