@@ -421,7 +421,7 @@ public class DialogueController : MonoBehaviour
                         Next(-1);
                     }
                 }
-                else if (currentMessage.MessageText.Length > 11 && currentMessage.MessageText.Substring(4, 9) == "Condition")
+                else if (currentMessage.MessageText.Length > 12 && currentMessage.MessageText.Substring(4, 9) == "Condition")
                 {
                     if (variableHandler.conditionVabiables[Int32.Parse(currentMessage.MessageText.Substring(13, 3))])
                     {
@@ -459,7 +459,7 @@ public class DialogueController : MonoBehaviour
                 }
             }
             //Check if message starts an escape attempt
-            else if (currentMessage.MessageText.Length > 11 && currentMessage.MessageText.Substring(0, 13) == "EscapeAttempt")
+            else if (currentMessage.MessageText.Length > 12 && currentMessage.MessageText.Substring(0, 13) == "EscapeAttempt")
             {
                 if (ui_Controller.inGalleryScene == false)
                 {

@@ -84,7 +84,7 @@ public class Load : MonoBehaviour
             // unused.
             File check = ES3.Load<File>("file11", "Greenhouse.es3");
             // A failure partway leaves some of slots 10–49 added, and the conversion then appends
-            // 40 more on top.
+            // the rest.
             for (int i = 10; i < 50; i++)
             {
                 save.files.Add(ES3.Load<File>("file" + i, "Greenhouse.es3"));

@@ -26,9 +26,8 @@ public class Save : MonoBehaviour
     {
         Debug.Log("Adding 40 more files..");
         #region ConvertData
-        // Appends slots 10 to 49 after the ten loaded ones; this assumes exactly ten are present,
-        // or the indices below are misaligned.
-        for (int i = 0+10; i < 40+10; i++)
+        // Appends the slots up to 49 that were not loaded, so the list ends at slot 49.
+        for (int i = files.Count; i < 40+10; i++)
         {
             files.Add(new File());
         }

@@ -1882,9 +1882,9 @@ public class UI_Controller : MonoBehaviour
 									{
 										if (longestIndex != 2)
 										{
-											if (longestMazeWalkbacks[longestIndex + 1] < longestMazeWalkbacks[longestIndex])
+											if (longestMazeWalkbacks[longestIndex + 1] <= longestMazeWalkbacks[longestIndex])
 											{
-												if (longestIndex == 0 && longestMazeWalkbacks[longestIndex + 2] < longestMazeWalkbacks[longestIndex + 1])
+												if (longestIndex == 0 && longestMazeWalkbacks[longestIndex + 2] <= longestMazeWalkbacks[longestIndex + 1])
 												{
 													longestMazeWalkbacks[longestIndex + 2] = longestMazeWalkbacks[longestIndex + 1];
 													longestMazeWalkbacksLocations[longestIndex + 2] = longestMazeWalkbacksLocations[longestIndex + 1];
@@ -1934,9 +1934,9 @@ public class UI_Controller : MonoBehaviour
 									{
 										if (longestIndex != 2)
 										{
-											if (longestMazeWalkbacks[longestIndex + 1] < longestMazeWalkbacks[longestIndex])
+											if (longestMazeWalkbacks[longestIndex + 1] <= longestMazeWalkbacks[longestIndex])
 											{
-												if (longestIndex == 0 && longestMazeWalkbacks[longestIndex + 2] < longestMazeWalkbacks[longestIndex + 1])
+												if (longestIndex == 0 && longestMazeWalkbacks[longestIndex + 2] <= longestMazeWalkbacks[longestIndex + 1])
 												{
 													longestMazeWalkbacks[longestIndex + 2] = longestMazeWalkbacks[longestIndex + 1];
 													longestMazeWalkbacksLocations[longestIndex + 2] = longestMazeWalkbacksLocations[longestIndex + 1];

@@ -29,19 +29,27 @@ public class StoryTests
         Assert.Equal(-20f, s.ui.masterVolumeSlider.value);
     }
 
-    [Fact]
-    public void AnOldTenSlotFileIsUpgradedToFifty()
+    /// <summary>
+    /// Ten slots, or an upgrade stopped after slot 20 with a game saved in slot 15.
+    /// </summary>
+    [Theory]
+    [InlineData(10)]
+    [InlineData(21)]
+    public void AnOldTenSlotFileIsUpgradedToFifty(int slots)
     {
         Start();
         string folder = Application.persistentDataPath;
         System.IO.File.Delete(SaveFile);
-        for (int i = 0; i < 10; i++) { ES3.Save("file" + i, new File(), "Greenhouse.es3"); }
+        File saved = new File { currentMessageInfo = new SoldeRel.QuantumDialogue.QD_MessageInfo(2, 3, SoldeRel.QuantumDialogue.QD_NodeType.Message) };
+        for (int i = 0; i < slots; i++) { ES3.Save("file" + i, i == 15 ? saved : new File(), "Greenhouse.es3"); }
         ES3.Save("savedVolume", 0f, "Greenhouse.es3");
         ES3.Save("imagesSeen", new List<string>(), "Greenhouse.es3");
 
         Scene s = Start(folder);
         Assert.Equal(50, s.save.files.Count);
         Assert.Same(s.variables, ES3.Load<File>("file49", "Greenhouse.es3").variableHandler);
+        Assert.Throws<KeyNotFoundException>(() => ES3.Load<File>("file50", "Greenhouse.es3"));
+        Assert.Equal(slots > 15 ? 2 : 0, ES3.Load<File>("file15", "Greenhouse.es3").currentMessageInfo.ID);
         Do("click Load");
         Assert.Contains("Save 49", Shown);
     }
@@ -124,6 +132,14 @@ public class StoryTests
     {
         Scene s = Start();
         NewGame();
+        s.handler.dialogue.Messages.Find(m => m.ID == 2).MessageText = "Take a break";
+        s.handler.dialogue.Messages.Find(m => m.ID == 3).MessageText = "Rain, again.";
+        ReadOn();
+        Do("press E", "wait 0.5");
+        Assert.Contains("\nTake a break\n", Shown);
+        ReadOn();
+        Do("press E", "wait 0.5");
+        Assert.Contains("\nRain, again.\n", Shown);
         ReadTo(6);
         Assert.True(s.variables.itemVabiables[0]);
         ReadTo(10);
